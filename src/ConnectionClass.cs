@@ -19,10 +19,10 @@ namespace ZktecoAttendenceService
         /// </summary>
         public MySqlConnection Connection()
         {
-            server = "db-server.example";
-            database = "hrms";
-            uid = "DB_USER_PLACEHOLDER";
-            password = "DB_PASSWORD_PLACEHOLDER";
+            server = Properties.Settings.Default.Server;
+            database = Properties.Settings.Default.Database;
+            uid = Properties.Settings.Default.Uid;
+            password = Properties.Settings.Default.Password;
             string connectionString;
             connectionString = "SERVER=" + server + ";" + "DATABASE=" +
             database + ";" + "UID=" + uid + ";" + "PASSWORD=" + password + ";";
