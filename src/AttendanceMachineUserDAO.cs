@@ -160,6 +160,8 @@ namespace ZktecoAttendenceService
         /// </summary>
         public List<string> DeleteFromDbAndMachine(zkemkeeper.CZKEMClass cZKEM, List<string> objDetail_Final, AttendanceMachine machine, MySqlConnection connection)
         {
+            // StartPooling calls this only for a terminal it has just connected.
+            Bconnect = true;
             List<string> objDetail = new List<string>();
             DataTable DBusersMachineWise = new DataTable();
             DBusersMachineWise = getAllEmployees_MachineWise(connection, machine.MachineId);
