@@ -123,6 +123,10 @@ namespace ZktecoAttendenceService
                                             logs.AddRange(logs1);
 
                                         }
+                                        // GetAllFaceInfo has walked the users to the end, so a new walk
+                                        // is begun for the template copy.
+                                        axCZKEM1.ReadAllUserID(Convert.ToInt32(attendanceMachine.MachineId));
+                                        new SaveTemplateDb().InsertFaceIntoDb(attendanceMachine, connection, axCZKEM1);
                                         // Reset so the next terminal's count does not include this
                                         // terminal's users.
                                         empList = new List<string>();
