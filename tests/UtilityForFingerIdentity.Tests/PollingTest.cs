@@ -10,9 +10,10 @@ using Xunit;
 namespace ZktecoAttendenceService
 {
     /// <summary>
-    /// Empties the hrms tables and points the terminal stand-in at a fresh folder for each test.
+    /// Empties the hrms tables before and after each test, and points the terminal stand-in at a
+    /// fresh folder.
     /// </summary>
-    public abstract class PollingTest
+    public abstract class PollingTest : IDisposable
     {
         protected const string Ip = "192.168.50.8";
         protected const int Colony = 4370;
@@ -22,6 +23,16 @@ namespace ZktecoAttendenceService
         {
             Directory.CreateDirectory(folder);
             Environment.SetEnvironmentVariable("ZKEM_TERMINALS", folder);
+            EmptyTables();
+        }
+
+        public void Dispose()
+        {
+            EmptyTables();
+        }
+
+        private void EmptyTables()
+        {
             foreach (string table in new[] { "attendance_machine", "colony_attendance_machine", "attendance_log", "colony_attendance_log", "attendance_machine_user", "attendance_machine_face_templates" })
             {
                 Execute("DELETE FROM " + table);
