@@ -18,7 +18,7 @@ namespace zkemkeeper
         /// <summary>
         /// Left for GetLastError when the terminal file is missing or nothing is connected.
         /// </summary>
-        public const int NotConnected = -1;
+        private const int NotConnected = -1;
 
         private string file;
         private List<string[]> users = new List<string[]>();
