@@ -44,8 +44,7 @@ namespace ZktecoAttendenceService
         {
             WriteFile_obj.WriteToFile("--Service is started at " + DateTime.Now, "ZKTECOAttendance");
             List<string> outs = StartPooling();
-            // StartPooling returns null after any exception, so then only the start and stop lines
-            // are written.
+            // StartPooling records a failure among its lines, so they are written in any case.
             if (outs != null)
             {
                 foreach (string output in outs)
@@ -60,14 +59,15 @@ namespace ZktecoAttendenceService
 
         /// <summary>
         /// For each active terminal: mark it SYNCING, copy its punches, mark it IDLE with a sync
-        /// time, then count and reconcile enrolled users. Any exception abandons the remaining
-        /// terminals and returns null, which drops the log lines collected so far.
+        /// time, then count and reconcile enrolled users. A terminal that fails is logged, and the
+        /// remaining terminals are still processed. A failure outside a terminal ends the run with
+        /// the lines collected so far and the error.
         /// </summary>
         public List<string> StartPooling()
         {
+            List<string> logs = new List<string>();
             try
             {
-                List<string> logs = new List<string>();
                 AttendanceMachineDAO attendanceMachineDAO = new AttendanceMachineDAO();
                 AttendanceMachineUserDAO attendanceMachineUserDAO = new AttendanceMachineUserDAO();
 
@@ -80,9 +80,7 @@ namespace ZktecoAttendenceService
                         List<AttendanceMachine> attendanceMachines = attendanceMachineDAO.getAttendanceMachines(connection, "0");
                         foreach (AttendanceMachine attendanceMachine in attendanceMachines)
                         {
-                            // Only the terminal with this IP is processed; every other entry is
-                            // skipped.
-                            if (attendanceMachine.MachineIp == "192.168.50.8")
+                            try
                             {
                                 bool bIsConnected = axCZKEM1.Connect_Net(attendanceMachine.MachineIp, Convert.ToInt32(attendanceMachine.PortNumber));
                                 if (bIsConnected == true)
@@ -167,15 +165,24 @@ namespace ZktecoAttendenceService
                                     attendanceMachineDAO.update(attendanceMachine, connection);
                                 }
                             }
+                            catch (Exception ex)
+                            {
+                                // The terminal is enabled again and released, and the next
+                                // terminal starts with an empty user list.
+                                logs.Add("MACHINE : " + attendanceMachine.MachineIp + " : ERROR : " + ex.Message);
+                                empList = new List<string>();
+                                axCZKEM1.EnableDevice(Convert.ToInt32(attendanceMachine.MachineId), true);
+                                axCZKEM1.Disconnect();
+                            }
                         }
                     }
                 }
                 return logs;
             }
-            catch
+            catch (Exception exx)
             {
-                Exception exx = new Exception();
-                return null;
+                logs.Add("Error: " + exx.Message);
+                return logs;
             }
         }
 

@@ -39,9 +39,9 @@ namespace ZktecoAttendenceService
             }
         }
 
-        protected void AddMachine(int machineId, int port)
+        protected void AddMachine(int machineId, int port, string ip = Ip)
         {
-            Execute("INSERT INTO attendance_machine (machine_id, machine_ip, port_number, machine_name, site_id, status) VALUES (@p0, @p1, @p2, @p3, 1, @p4)", machineId, Ip, port, "Gate " + machineId, "IDLE");
+            Execute("INSERT INTO attendance_machine (machine_id, machine_ip, port_number, machine_name, site_id, status) VALUES (@p0, @p1, @p2, @p3, 1, @p4)", machineId, ip, port, "Gate " + machineId, "IDLE");
         }
 
         protected void WriteTerminal(int port, params string[] records)
