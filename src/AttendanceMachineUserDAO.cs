@@ -131,25 +131,30 @@ namespace ZktecoAttendenceService
 
         /// <summary>
         /// MachineId is converted to the device machine number, so it must hold an integer string.
-        /// Otherwise the call throws and the catch below swallows it.
+        /// Otherwise the call throws and the catch below logs it. MachineOutput is true only when
+        /// the terminal confirmed the removal.
         /// </summary>
-        public void DeleteFaceTemplate(zkemkeeper.CZKEMClass axCZKEM1, AttendanceMachine machine, int Emp_ID, List<string> responses)
+        public void DeleteFaceTemplate(zkemkeeper.CZKEMClass axCZKEM1, AttendanceMachine machine, string Emp_ID, List<string> responses)
         {
+            MachineOutput = false;
             try
             {
                 if (Bconnect == true)
                 {
-                    axCZKEM1.SSR_DeleteEnrollData(Convert.ToInt32(machine.MachineId), Emp_ID.ToString(), 12);
-                    Console.WriteLine(Emp_ID.ToString() + " removed from " + machine.MachineId);
-                    responses.Add(Emp_ID.ToString() + " removed from " + machine.MachineId);
-                    MachineOutput = true;
+                    if (axCZKEM1.SSR_DeleteEnrollData(Convert.ToInt32(machine.MachineId), Emp_ID.ToString(), 12))
+                    {
+                        Console.WriteLine(Emp_ID.ToString() + " removed from " + machine.MachineId);
+                        responses.Add(Emp_ID.ToString() + " removed from " + machine.MachineId);
+                        MachineOutput = true;
+                    }
                 }
                 else
                 {
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                responses.Add(Emp_ID.ToString() + " not removed from " + machine.MachineId + ": " + ex.Message);
             }
         }
 
@@ -188,7 +193,7 @@ namespace ZktecoAttendenceService
                         // matches "1".
                         if (dbRecord["is_deletion_requested"].ToString() == "1")
                         {
-                            DeleteFaceTemplate(cZKEM, machine, Convert.ToInt32(empIdInDB), objDetail);
+                            DeleteFaceTemplate(cZKEM, machine, empIdInDB, objDetail);
                             if (MachineOutput == true)
                             {
                                 UpdateFlag_InMachineUsers(machine.MachineId, empIdInDB, connection);
