@@ -19,7 +19,8 @@ namespace ZktecoAttendenceService
 
         /// <summary>
         /// Templates are only queued during the loop and written after it. An exception anywhere
-        /// discards the whole batch, including templates already read.
+        /// discards the whole batch and is passed to the caller; the templates stay on the terminal
+        /// for the next run.
         /// </summary>
         public void InsertFaceIntoDb(AttendanceMachine attendanceMachine, MySqlConnection connection, CZKEMClass axCZKEM1)
         {
@@ -56,8 +57,9 @@ namespace ZktecoAttendenceService
                 // Save the data into db
                 SaveInDb(empTemplateList, connection);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                throw new Exception("Face templates not saved: " + ex.Message, ex);
             }
         }
 
