@@ -344,7 +344,11 @@ namespace ZktecoAttendenceService
                             logs.Add($"Successfully inserted {attendanceLogs.Count} records for MACHINE: {ip}");
                             
                             // Clear attendance logs from device
-                            axCZKEM1.ClearGLog(machineId);
+                            if (!axCZKEM1.ClearGLog(machineId))
+                            {
+                                axCZKEM1.GetLastError(ref errorCode);
+                                logs.Add($"MACHINE: {ip} - ERROR: Failed to clear logs (Code {errorCode})");
+                            }
                         }
                         else
                         {
