@@ -75,7 +75,7 @@ namespace ZktecoAttendenceService
             var dbenrolledUsers = new List<AttendanceMachineUser>() { };
             while (reader.Read())
             {
-                dbenrolledUsers.Add(GetDbUsers(reader));
+                dbenrolledUsers.Add(toAttendanceMachineUser(reader));
             }
             return dbenrolledUsers;
         }
@@ -85,7 +85,7 @@ namespace ZktecoAttendenceService
         /// five columns being machine_id, serial_number, employee_name, is_deletion_requested and
         /// is_deleted, in that order. NULL text becomes "" and NULL flags become 0.
         /// </summary>
-        private AttendanceMachineUser GetDbUsers(MySqlDataReader reader)
+        private AttendanceMachineUser toAttendanceMachineUser(MySqlDataReader reader)
         {
             var machine_id = reader.IsDBNull(0) ? "" : reader.GetString("machine_id");
             var serial_number = reader.IsDBNull(1) ? "" : reader.GetString("serial_number");
@@ -101,9 +101,9 @@ namespace ZktecoAttendenceService
         /// Inserts every serial on the terminal that has no active row for this machine. Returns
         /// one log line per insert.
         /// </summary>
-        public List<string> saveMachineUsers(DataTable DBusersMachineWise, List<string> response, MySqlConnection mySqlConnection, string machineID)
+        public List<string> saveMachineUsers(DataTable DBusersMachineWise, List<string> machineSerials, MySqlConnection mySqlConnection, string machineID)
         {
-            List<string> objDetail = new List<string>(); 
+            List<string> logs = new List<string>(); 
             HashSet<string> dbSerialNumbers = new HashSet<string>();
            
             foreach (DataRow row in DBusersMachineWise.Rows)
@@ -112,19 +112,19 @@ namespace ZktecoAttendenceService
                 dbSerialNumbers.Add(serialNumber);
             }
 
-            foreach (var item in response)
+            foreach (var item in machineSerials)
             {
                 if (!dbSerialNumbers.Contains(item))
                 {
                     Console.WriteLine("Save in db" + item);
                     AttendanceMachineUser newUser = new AttendanceMachineUser(machineID, item, "", 0, 0);
                     Add(newUser, mySqlConnection);
-                    objDetail.Add(item + "--> Save in db");
+                    logs.Add(item + "--> Save in db");
 
                 }
             }
 
-            return objDetail;
+            return logs;
         }
 
 
@@ -141,10 +141,10 @@ namespace ZktecoAttendenceService
             {
                 if (Bconnect == true)
                 {
-                    if (axCZKEM1.SSR_DeleteEnrollData(Convert.ToInt32(machine.MachineId), Emp_ID.ToString(), 12))
+                    if (axCZKEM1.SSR_DeleteEnrollData(Convert.ToInt32(machine.MachineId), Emp_ID, 12))
                     {
-                        Console.WriteLine(Emp_ID.ToString() + " removed from " + machine.MachineId);
-                        responses.Add(Emp_ID.ToString() + " removed from " + machine.MachineId);
+                        Console.WriteLine(Emp_ID + " removed from " + machine.MachineId);
+                        responses.Add(Emp_ID + " removed from " + machine.MachineId);
                         MachineOutput = true;
                     }
                 }
@@ -154,25 +154,24 @@ namespace ZktecoAttendenceService
             }
             catch (Exception ex)
             {
-                responses.Add(Emp_ID.ToString() + " not removed from " + machine.MachineId + ": " + ex.Message);
+                responses.Add(Emp_ID + " not removed from " + machine.MachineId + ": " + ex.Message);
             }
         }
 
         /// <summary>
-        /// objDetail_Final holds the serials currently on the terminal. A row present there with a
+        /// machineSerials holds the serials currently on the terminal. A row present there with a
         /// deletion request is removed from the terminal and flagged deleted. A row absent from the
         /// terminal is flagged deleted. A terminal serial with no active row is inserted.
         /// </summary>
-        public List<string> DeleteFromDbAndMachine(zkemkeeper.CZKEMClass cZKEM, List<string> objDetail_Final, AttendanceMachine machine, MySqlConnection connection)
+        public List<string> DeleteFromDbAndMachine(zkemkeeper.CZKEMClass cZKEM, List<string> machineSerials, AttendanceMachine machine, MySqlConnection connection)
         {
             // StartPooling calls this only for a terminal it has just connected.
             Bconnect = true;
-            List<string> objDetail = new List<string>();
-            DataTable DBusersMachineWise = new DataTable();
-            DBusersMachineWise = getAllEmployees_MachineWise(connection, machine.MachineId);
+            List<string> logs = new List<string>();
+            DataTable DBusersMachineWise = getAllEmployees_MachineWise(connection, machine.MachineId);
 
             //adding the boolean column "IsProcessed in the datatable"
-            DataColumn processedColumn = DBusersMachineWise.Columns.Add("IsProcessed", typeof(bool));
+            DBusersMachineWise.Columns.Add("IsProcessed", typeof(bool));
             // Every row starts false, so reads of the new column never meet DBNull.
             foreach (DataRow dr in DBusersMachineWise.Rows)
             {
@@ -187,13 +186,13 @@ namespace ZktecoAttendenceService
                     string empIdInDB = dbRecord["serial_number"].ToString();
 
                     // Dbempid exist in the machine data
-                    if (objDetail_Final.Contains(empIdInDB))
+                    if (machineSerials.Contains(empIdInDB))
                     {
                         // Flags are compared through ToString, so a numeric column value of 1
                         // matches "1".
                         if (dbRecord["is_deletion_requested"].ToString() == "1")
                         {
-                            DeleteFaceTemplate(cZKEM, machine, empIdInDB, objDetail);
+                            DeleteFaceTemplate(cZKEM, machine, empIdInDB, logs);
                             if (MachineOutput == true)
                             {
                                 UpdateFlag_InMachineUsers(machine.MachineId, empIdInDB, connection);
@@ -209,7 +208,7 @@ namespace ZktecoAttendenceService
                         if (dbRecord["is_deleted"].ToString() == "0")
                         {
                             UpdateFlag_InMachineUsers(machine.MachineId, empIdInDB, connection);
-                            objDetail.Add(empIdInDB + " marked deleted in db" + " --> " + machine.MachineId);
+                            logs.Add(empIdInDB + " marked deleted in db" + " --> " + machine.MachineId);
                             Console.WriteLine(empIdInDB + " marked deleted in db" + " --> " + machine.MachineId);
                         }
                     }
@@ -219,22 +218,22 @@ namespace ZktecoAttendenceService
                 // This passes the table as loaded before the updates above. A user flagged deleted
                 // in this pass but still on the terminal is therefore not re-inserted until the
                 // next pass.
-                objDetail.AddRange(saveMachineUsers(DBusersMachineWise, objDetail_Final, connection, machine.MachineId));
+                logs.AddRange(saveMachineUsers(DBusersMachineWise, machineSerials, connection, machine.MachineId));
 
             }
             else // first executed time
             {
                 // With no active rows for this machine, every terminal serial is inserted. These
                 // inserts add no lines to the returned list.
-                for (int j = 0; j < objDetail_Final.Count; j++)
+                for (int j = 0; j < machineSerials.Count; j++)
                 {
-                    string userSerialno = objDetail_Final[j].ToString();
+                    string userSerialno = machineSerials[j];
                     AttendanceMachineUser newUser = new AttendanceMachineUser(machine.MachineId, userSerialno, "", 0, 0);
                     Add(newUser, connection);
                 }
             }
 
-            return objDetail;
+            return logs;
         }
 
 
