@@ -104,21 +104,18 @@ namespace ZktecoAttendenceService
                                         attendanceMachine.Status = "IDLE";
                                         // The sync time is recorded five minutes before now. For
                                         // example, finishing at 10:30 stores 10:25.
-                                        DateTime date1 = DateTime.Now.AddMinutes(-5);
-                                        attendanceMachine.LastSyncDate = date1;
+                                        attendanceMachine.LastSyncDate = DateTime.Now.AddMinutes(-5);
                                         Console.WriteLine(attendanceMachine.MachineId + " => " + attendanceMachine.LastSyncDate.ToString());
                                         attendanceMachineDAO.update(attendanceMachine, connection);
 
-                                        List<string> logs1 = new List<string>();
-                                        
                                         GetAllFaceInfo(axCZKEM1, attendanceMachine);
                                         // The count is stored before reconciling, so it reflects
                                         // the users read from the device just now.
                                         attendanceMachineUserDAO.UpdateTotalEmpInMachines(attendanceMachine.MachineId, empList.Count, connection);
-                                        logs1 = attendanceMachineUserDAO.DeleteFromDbAndMachine(axCZKEM1, empList, attendanceMachine, connection);
-                                        if (logs1.Count != 0)
+                                        List<string> userLogs = attendanceMachineUserDAO.DeleteFromDbAndMachine(axCZKEM1, empList, attendanceMachine, connection);
+                                        if (userLogs.Count != 0)
                                         {
-                                            logs.AddRange(logs1);
+                                            logs.AddRange(userLogs);
 
                                         }
                                         // GetAllFaceInfo has walked the users to the end, so a new walk
@@ -142,8 +139,7 @@ namespace ZktecoAttendenceService
 
                                         logs.AddRange(poolMachineDataColony(attendanceMachine.MachineIp, attendanceMachine.PortNumber, Convert.ToInt16(attendanceMachine.MachineId), connection));
                                         attendanceMachine.Status = "IDLE";
-                                        DateTime date1 = DateTime.Now.AddMinutes(-5);
-                                        attendanceMachine.LastSyncDate = date1;
+                                        attendanceMachine.LastSyncDate = DateTime.Now.AddMinutes(-5);
                                         Console.WriteLine(attendanceMachine.MachineId + " => " + attendanceMachine.LastSyncDate.ToString());
                                         attendanceMachineDAO.updateColony(attendanceMachine, connection);
 
@@ -381,14 +377,10 @@ namespace ZktecoAttendenceService
         /// </summary>
         public List<string> GetAllFaceInfo(zkemkeeper.CZKEMClass axCZKEM1, AttendanceMachine machine)
         {
-            bool faceEnabled = false;
             string sdwEnrollNumber = string.Empty;
             string sName = string.Empty;
             string sPassword = string.Empty;
             int iPrivilege = 0;
-            int idwFingerIndex = 0;
-            int iFaceIndex = 0;
-            int iFlag = 0;
             bool bEnabled = false;
             axCZKEM1.ReadAllTemplate(Convert.ToInt16(machine.MachineId));
             while (axCZKEM1.SSR_GetAllUserInfo(Convert.ToInt16(machine.MachineId), out sdwEnrollNumber, out sName, out sPassword, out iPrivilege, out bEnabled))
@@ -407,15 +399,10 @@ namespace ZktecoAttendenceService
         /// </summary>
         public string GetTotalFromMachine(int MachineID)
         {
-            string Count = "";
-
             string sdwEnrollNumber = string.Empty;
             string sName = string.Empty;
             string sPassword = string.Empty;
             int iPrivilege = 0;
-            int idwFingerIndex = 0;
-            int iFaceIndex = 0;
-            int iFlag = 0;
             bool bEnabled = false;
             axCZKEM1.ReadAllUserID(MachineID);
             int counter = 0;
@@ -426,9 +413,7 @@ namespace ZktecoAttendenceService
             }
 
             attendanceMachineUserDAO.UpdateTotalEmpInMachines(MachineID.ToString(), counter, connection);
-            Count = "MACHINE : " + MachineID.ToString() + ", TOTAL EMP : " + counter;
-
-            return Count;
+            return "MACHINE : " + MachineID.ToString() + ", TOTAL EMP : " + counter;
         }
         private static string GetMonthName(int monthNum)
         {
