@@ -102,13 +102,13 @@ namespace ZktecoAttendenceService
             string machineIp = reader.IsDBNull(1) ? "" : reader.GetString("machine_ip");
             // Port and site id are read as 16-bit integers and then widened to int. For example,
             // port 4370 reads as 4370.
-            int prtNumber = reader.IsDBNull(2) ? 0 : reader.GetInt16("port_number");
+            int portNumber = reader.IsDBNull(2) ? 0 : reader.GetInt16("port_number");
             string machineName = reader.IsDBNull(3) ? "" : reader.GetString("machine_name");
             int siteId = reader.IsDBNull(4) ? 0 : reader.GetInt16("site_id");
             string status = reader.IsDBNull(5) ? "" : reader.GetString("status");
             DateTime lastSyncDate = reader.IsDBNull(6) ? default(DateTime) : reader.GetDateTime("last_sync_date");
 
-            return new AttendanceMachine(machineId, machineIp, prtNumber, machineName, siteId, status, lastSyncDate);
+            return new AttendanceMachine(machineId, machineIp, portNumber, machineName, siteId, status, lastSyncDate);
         }
     }
 }
