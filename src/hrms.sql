@@ -48,7 +48,7 @@ CREATE TABLE IF NOT EXISTS colony_attendance_log (
     UNIQUE KEY (machine_id, ac_no, checktime)
 );
 
--- GetDbUsers checks the first five columns by position: keep their order. The flags are INT,
+-- toAttendanceMachineUser checks the first five columns by position: keep their order. The flags are INT,
 -- since DeleteFromDbAndMachine compares them as the text "0" and "1".
 CREATE TABLE IF NOT EXISTS attendance_machine_user (
     machine_id INT,
